@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class FPLFurLayerSetter : MonoBehaviour {
+
+	void Start()
+	{
+	}
+}
