@@ -80,13 +80,13 @@ public class FogTransitions : MultistepKeyframeCurve<Color>, IMultistepKeyframeG
     }
 
     /// <summary>
-    /// Shifts backward: the current colour becomes the target and the given colour becomes the new
+    /// Shifts backward: the old start becomes the target and the given colour becomes the new
     /// start.
     /// </summary>
     public override void SetPrevObject(Color c)
     {
-        m_nextColor = m_currColor;
-        m_currColor = c;
+        m_nextColor = m_prevColor;
+        m_prevColor = c;
     }
 
     #endregion

@@ -7,8 +7,7 @@ using UnityEngine;
 public class GameObjectUtils
 {
 	/// <summary>
-	/// Starts at obj itself and walks up the parents, returning the first T found. The walk stops
-	/// on reaching a transform with no parent, and that transform is not itself checked.
+	/// Starts at obj itself and walks up the parents to the root, returning the first T found.
 	/// </summary>
 	public static T GetComponentInParents<T>(Transform obj) where T : Component
 	{
@@ -17,7 +16,7 @@ public class GameObjectUtils
 			return null;
 		}
 
-		while (obj.parent != null)
+		while (obj != null)
 		{
 			var component = obj.GetComponent<T>();
 			if (component != null)

@@ -13,7 +13,7 @@ public class GamestateFollower : MonoBehaviour
 			return;
 
 		// if we are >= LoadLevelComplete
-		if (GameObjectSingleton<GamestateManager>.HasInstance() && GameObjectSingleton<GamestateManager>.Instance.GetGamestate() >= Gamestate.LoadLevelComplete)
+		if (GameObjectSingleton<GamestateManager>.HasInstance() && GameObjectSingleton<GamestateManager>.Instance.GetGamestate() >= GamestateManager.Gamestate.LoadLevelComplete)
 		{
 			m_firedOnce = true;
 

@@ -129,9 +129,10 @@ namespace MIVIRO
             float archimedesForceMagnitude = WATER_DENSITY * Mathf.Abs(Physics.gravity.y) * volume;
             localArchimedesForce = new Vector3(0, archimedesForceMagnitude, 0) / voxels.Count;
 
-            // Maps depth below the voxel centre into 0..1: half a voxel height above the surface
-            // gives 0 and half a voxel below gives 1. Rearranged as depth/(2*half)+0.5.
-            m_voxelTerm = 1f / (2f * voxelHalfHeight) + 0.5f;
+            // Scale of depth below the voxel centre; FixedUpdate maps it into 0..1 as
+            // depth/(2*half)+0.5, so half a voxel height above the surface gives 0 and half a
+            // voxel below gives 1.
+            m_voxelTerm = 1f / (2f * voxelHalfHeight);
         }
 
         private void FixedUpdate()
@@ -155,7 +156,7 @@ namespace MIVIRO
                         // The clamp keeps voxels that are only partly under water from receiving
                         // more than their share of the force.
                         float lerpValue = Mathf.Clamp(
-                            (waterLevel - voxelPosInWorld.y) * m_voxelTerm, 0, 1);
+                            (waterLevel - voxelPosInWorld.y) * m_voxelTerm + 0.5f, 0, 1);
 
                         // Retrieve the speed at which the object is moving
                         // at this specific point

@@ -1,0 +1,4 @@
+public interface IMonoBehaviourProxy
+{
+	void OnGUIProxy();
+}

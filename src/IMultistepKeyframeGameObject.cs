@@ -1,0 +1,6 @@
+public interface IMultistepKeyframeGameObject<T>
+{
+	void Blend(float amount);
+	void SetNextObject(T obj);
+	void SetPrevObject(T obj);
+}

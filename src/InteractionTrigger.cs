@@ -1,0 +1,6 @@
+using UnityEngine;
+
+public class InteractionTrigger : MonoBehaviour
+{
+	public Transform m_windGrabPoint;
+}

@@ -1,0 +1,7 @@
+public class PlatformCaps
+{
+	public static bool SupportsWaterDeformation()
+	{
+		return true;
+	}
+}

@@ -1,0 +1,8 @@
+public class SurfaceEffectTable
+{
+	public enum SurfaceType
+	{
+		Default,
+		Water
+	}
+}
