@@ -19,8 +19,8 @@ public class InteractiveBehavior : MonoBehaviour
 			m_animCtrl = GetComponent<AnimController>();
 		}
 		m_interactiveObject = obj;
-		enabled = true;
-		return m_animCtrl != null;
+		enabled = m_animCtrl != null;
+		return enabled;
 	}
 
 	public virtual void End()

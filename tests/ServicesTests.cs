@@ -111,6 +111,8 @@ public class ServicesTests : SceneTest
 		other.text = "NO_SUCH_KEY";
 		var loc = label.gameObject.AddComponent<FPLLocalizeSingleLabel>();
 		other.gameObject.AddComponent<FPLLocalizeSingleLabel>();
+		loc.UpdateLocalization();
+		Assert.Equal("UI_PLAY", label.text);
 		Host.Step();
 		Assert.Equal("Play", label.text);
 		Assert.Equal("NO_SUCH_KEY", other.text);
@@ -180,6 +182,10 @@ public class ServicesTests : SceneTest
 	{
 		var ins = new GameObject("i").AddComponent<Insight>();
 		ins.m_videoFile = "x.mp4";
+		ins.gameObject.SetActive(false);
+		ins.StartMovie(null);
+		Assert.False(ins.IsShowing || AudioController.IsCategoryPaused("Master/Title"));
+		ins.gameObject.SetActive(true);
 		ins.StartMovie(null);
 		Host.Step();
 		Assert.Contains(Debug.messages, m => m.StartsWith("Video Playback Object not found"));

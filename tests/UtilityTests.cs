@@ -59,6 +59,7 @@ public class UtilityTests : SceneTest
 			File.WriteAllBytes(path, token);
 			Assert.Throws<InvalidToken>(() => TokenCheck.validateDevice(path));
 		}
+		Assert.Equal(2, Debug.messages.Count(m => m == "signature verification failed."));
 	}
 
 	[Fact]

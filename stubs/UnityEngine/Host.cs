@@ -70,9 +70,14 @@ namespace UnityEngine
 			Broadcast("OnGUI");
 			Resume(true, w => w is WaitForEndOfFrame);
 
-			foreach (var obj in s_destroyQueue.ToList())
-				obj.DestroyNow();
-			s_destroyQueue.Clear();
+			// Objects that OnDestroy destroys go too.
+			while (s_destroyQueue.Count > 0)
+			{
+				var batch = s_destroyQueue.ToList();
+				s_destroyQueue.Clear();
+				foreach (var obj in batch)
+					obj.DestroyNow();
+			}
 			Input.EndFrame();
 		}
 
