@@ -47,7 +47,8 @@ public class GamestateManager : GameObjectSingleton<GamestateManager>
 
 	/// <summary>
 	/// Pausing stops game time and shows the pause menu unless UIManager.DisableShowPauseMenu is
-	/// set; unpausing returns to the state from before the pause.
+	/// set; unpausing returns to the state from before the pause. Either takes effect at once, so
+	/// immediate changes nothing here.
 	/// </summary>
 	public void SetPaused(bool paused, bool immediate)
 	{
