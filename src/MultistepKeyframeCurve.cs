@@ -24,12 +24,13 @@ public abstract class MultistepKeyframeCurve<T> : MonoBehaviour
 	public virtual void Update()
 	{
 		Zone zone = ZoneManager.Instance.ActiveZoneObject;
-		if (zone == null || zone.EnvironmentManager == null || m_keyframes.Length < 2)
+		EnvironmentManager clock = zone != null ? zone.EnvironmentManager : null;
+		if (clock == null || m_keyframes.Length < 2)
 		{
 			return;
 		}
 
-		float hour = zone.EnvironmentManager.GetTimeOfDay();
+		float hour = clock.GetTimeOfDay();
 		int span = FindSpan(hour);
 		if (m_span < 0)
 		{
