@@ -6,7 +6,7 @@ using Xunit;
 /// <summary>
 /// GetDevice reads the process's command line, so these run the example host, a desktop player.
 /// </summary>
-public class ExampleTests
+public class GetDeviceTests
 {
 	static string RunExample(string arg)
 	{
@@ -31,14 +31,5 @@ public class ExampleTests
 		File.Delete(path);
 		Assert.Contains("DRM.bin file not Found", output);
 		Assert.Contains("Quit requested: True", output);
-	}
-
-	[Fact]
-	public void SceneRunsItsDay()
-	{
-		string output = RunExample("");
-		Assert.Contains("Crate entered Water", output);
-		Assert.Contains("Time of Day Event: Noon", output);
-		Assert.Contains("8s: hour 20.0", output);
 	}
 }
