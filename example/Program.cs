@@ -65,6 +65,7 @@ public static class Program
 
 		// The main camera, with the device set-up and the FPS display shown.
 		GameObject camera = new GameObject("Main Camera");
+		camera.tag = "MainCamera";
 		camera.AddComponent<Camera>();
 		camera.AddComponent<FPLForwardCamera>();
 		camera.AddComponent<HUDFPS>();
