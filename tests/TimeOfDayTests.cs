@@ -175,6 +175,11 @@ public class TimeOfDayTests : SceneTest
 		Assert.Equal(0.25f, alpha(2), 4);
 		Assert.Equal(0.75f, alpha(0), 4);
 		Assert.Equal(0.75f, objs[0].GetComponent<Renderer>().sharedMaterial.GetColor("_TintColor").a, 4);
+
+		env.SetTimeOfDay(15);
+		Host.Step();
+		Assert.False(objs[0].activeSelf);
+		Assert.True(objs[1].activeSelf && objs[2].activeSelf);
 	}
 
 	[Fact]

@@ -97,17 +97,28 @@ public class WaterTests : SceneTest
 	}
 
 	[Fact]
-	public void BuoyancyFloatsBoxAtSurface()
+	public void BuoyancySettlesBodiesByDensity()
 	{
 		Water(0);
-		var b = new GameObject("b");
-		b.AddComponent<BoxCollider>();
-		Set(b.AddComponent<WaterBuoyancyController>(), "m_density", 550f);
+		// density, drop height, resting height
+		var cases = new[] { new[] { 550f, 0, -0.005f }, new[] { 500f, 3, 0 }, new[] { 250f, 1, 0.375f } };
+		var bodies = cases.Select((c, i) =>
+		{
+			var b = new GameObject("b" + i);
+			b.AddComponent<BoxCollider>();
+			b.transform.position = new Vector3(3 * i - 3, c[1], 0);
+			Set(b.AddComponent<WaterBuoyancyController>(), "m_density", c[0]);
+			return b;
+		}).ToArray();
 		Time.fixedDeltaTime = 0.01f;
-		Host.RunFor(8);
-		// 8 voxels of half height 0.25, each 1/4.4 of the weight: the 4 below give 4/4.4, the top 4 sqrt(2*depth)*4/4.4
-		Assert.Equal(-0.005f, b.transform.position.y, 4);
-		Assert.Equal(0, b.GetComponent<Rigidbody>().velocity.magnitude, 4);
+		Host.RunFor(60);
+		// 8 voxels of half height 0.25, each 1000/(8*density) of the weight: a voxel's share is
+		// sqrt of 0 half a voxel above the surface up to 1 half a voxel below
+		for (int i = 0; i < 3; i++)
+		{
+			Assert.Equal(cases[i][2], bodies[i].transform.position.y, 4);
+			Assert.Equal(0, bodies[i].GetComponent<Rigidbody>().velocity.magnitude, 4);
+		}
 	}
 
 	[Fact]

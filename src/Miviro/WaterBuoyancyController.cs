@@ -368,9 +368,11 @@ namespace MIVIRO
         /// </summary>
         private float GetWaterLevel(Vector3 position)
         {
-            // Depth comes from the detector and is added to the origin's Y, so its sign decides
-            // whether the surface is above or below the origin.
-            return position.y + m_observedDetector.Depth;
+            // The surface is the highest top of the water colliders the detector occupies.
+            float level = float.MinValue;
+            foreach (Collider water in m_observedDetector.OccupiedWaterColliders)
+                level = Mathf.Max(level, water.bounds.max.y);
+            return level;
         }
 
     }
