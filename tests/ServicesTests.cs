@@ -146,10 +146,14 @@ public class ServicesTests : SceneTest
 	public void InsightPlaysWithAudioSubtitlesAndControlsThenStops()
 	{
 		var ins = new GameObject("i").AddComponent<Insight>();
+		ins.m_videoFolder = "Movies/";
 		ins.m_videoFile = "insight_01.mp4";
 		ins.m_srtFile = new TextAsset { text = "1\n00:00:00,000 --> 00:00:02,000\nHello\n\n2\n00:00:02,000 --> 00:00:04,000\nBye\n" };
+		var video = ins.gameObject.AddComponent<MediaPlayerCtrl>();
+		video.m_length = 3;
 		int closed = 0;
-		ins.MovieCloseOccurred = i => closed++;
+		float viewed = 0;
+		ins.MovieCloseOccurred = i => { closed++; viewed = i.AmountViewed(); };
 		var clip = new AudioClip();
 		Resources.Add("InsightAudioTracks/insight_01", clip);
 		AudioController.SetCategoryVolume("Master/Menu/Voice", 0.8f);
@@ -165,13 +169,23 @@ public class ServicesTests : SceneTest
 		ins.StartMovie(pb);
 		Assert.True(cats.All(AudioController.IsCategoryPaused) && ins.IsShowing && DialogManager.IsInsight);
 		Host.Step();
+		Assert.Equal("Movies/insight_01.mp4", video.m_file);
 		Assert.Same(clip, ins.audio.clip);
+		Assert.True(ins.audio.isPlaying);
 		Assert.Equal(0.4f, ins.audio.volume, 4);
 		Assert.Equal("Close   ", button.text);
 		Assert.Equal("Hello", dm.m_subtitleLabel.text);
+		Host.RunFor(2.5f);
+		Assert.Equal("Bye", dm.m_subtitleLabel.text);
+		Assert.Equal(0, closed);
+		Host.RunFor(1);
 		Assert.True(closed > 0);
+		Assert.Equal(1, viewed);
+		Assert.True(ins.audio.isPlaying);
 		ins.StopMovie();
 		Host.Step();
+		Assert.False(ins.audio.isPlaying);
+		Assert.Equal(MediaPlayerCtrl.MEDIAPLAYER_STATE.STOPPED, video.GetCurrentState());
 		Assert.False(cats.Any(AudioController.IsCategoryPaused) || ins.IsShowing || DialogManager.IsInsight);
 		Assert.True(pb == null && ins.GetComponent<FPLAndroidMoviePlayer>() == null);
 		Assert.Equal("", dm.m_subtitleLabel.text);
