@@ -140,7 +140,7 @@ namespace MIVIRO
             // Only do the calculations if the object is in water
             if (m_observedDetector.OccupiedWaterColliders.Count > 0)
             {
-                // The water level is taken once at the object's origin and used for every voxel,
+                // The water level is taken once, from the occupied water, and used for every voxel,
                 // so tilt does not change the surface height.
                 float waterLevel = GetWaterLevel(m_observedTransform.position);
 
