@@ -2,7 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// Game clock that advances hours, counts days, raises Midnight, Sunrise, Noon and Sunset events
-/// once per crossing, and applies attrition damage to every Health each frame.
+/// once per crossing, and applies attrition damage to every Health each frame unless time-of-day
+/// effects are suspended.
 /// </summary>
 public class EnvironmentManager : MonoBehaviour
 {
@@ -88,7 +89,7 @@ public class EnvironmentManager : MonoBehaviour
             }
         }
 
-        if (m_timeOfDayAttrition != null)
+        if (m_timeOfDayAttrition != null && !m_suspendTimeOfDayEffects)
         {
             Health[] healths = FindObjectsOfType(typeof(Health)) as Health[];
             // Damage per frame is the curve value at the current hour scaled by hours elapsed, so

@@ -23,7 +23,7 @@ public class FPLMemoryProfileUtils
 		"horizontalslider",
 		"slider thumb active",
 		"slider thumb",
-		"slidert humb hover",
+		"slider thumb hover",
 		"toggle active" ,
 		"toggle hover" ,
 		"toggle on hover" ,
@@ -48,8 +48,7 @@ public class FPLMemoryProfileUtils
 	}
 	
 	/// <summary>
-	/// Textures found by both searches are listed and counted twice, so the total is an upper
-	/// bound.
+	/// Textures found by both searches are listed under both, but counted once in the total.
 	/// </summary>
 	public static string ListLoadedTextures()
 	{
@@ -76,7 +75,8 @@ public class FPLMemoryProfileUtils
 			if( texInfo != null )
 			{
 				debugString += texInfo + "\n";
-				megabytes += FPLTextureUtils.GetTextureMegabytes( texture );
+				if( Array.IndexOf( textures, texture ) < 0 )
+					megabytes += FPLTextureUtils.GetTextureMegabytes( texture );
 			}
 		}
 		debugString += "\nTotal textures megabytes = '" + megabytes + "'\n\n";
@@ -105,7 +105,7 @@ public class FPLMemoryProfileUtils
 	}
 	
 	/// <summary>
-	/// The second loop skips the name filter, so built-in textures found by it are counted too.
+	/// The second loop counts only textures the first search did not find, so none is counted twice.
 	/// </summary>
 	public static float GetAllTexturesMegabytes()
 	{
@@ -124,6 +124,8 @@ public class FPLMemoryProfileUtils
 		UnityEngine.Object[] textures2 = UnityEngine.Object.FindObjectsOfType( typeof( Texture ) );
 		for( int i = 0; i < textures2.Length; i++ )
 		{
+			if( Array.IndexOf( textures, textures2[ i ] ) >= 0 )
+				continue;
 			float megabytesTexture = FPLTextureUtils.GetTextureMegabytes( textures2[ i ] as Texture );
 			megabytes += megabytesTexture;
 		}

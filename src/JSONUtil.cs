@@ -59,9 +59,8 @@ public class JSONUtil
 		int index = 0;
 		foreach (KeyValuePair<string, string> kv in dict)
 		{
-			// Keys and values are written as they are, without escaping, so a quote inside them
-			// ends up in the output text unchanged.
-			sb.Append("\"" + kv.Key + "\":\"" + kv.Value + "\"");
+			// Keys and values are escaped, so a quote, backslash or line break stays inside its string.
+			sb.Append("\"" + Escape(kv.Key) + "\":\"" + Escape(kv.Value) + "\"");
 			if (index++ < last)
 				sb.Append(",\n");
 			sb.AppendLine();
@@ -69,5 +68,10 @@ public class JSONUtil
 		sb.AppendLine("}");
 
 		return sb.ToString();
+	}
+
+	static string Escape(string text)
+	{
+		return text.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("\n", "\\n").Replace("\r", "\\r").Replace("\t", "\\t");
 	}
 }

@@ -18,6 +18,7 @@ public class LightingTrigger : TriggerBase {
 		if (m_skippedActor)
 			return;
 		if(!m_currentTriggeringObj) return;
+		StopCoroutine("LightmapTransition");
 		StartCoroutine("LightmapTransition");
 	}
 	
@@ -40,6 +41,7 @@ public class LightingTrigger : TriggerBase {
 	protected override void Update()
 	{
 		if(Input.GetKeyDown("space")) {
+			StopCoroutine("LightmapTransition");
 			StartCoroutine("LightmapTransition");
 		}
 		base.Update();
@@ -51,9 +53,8 @@ public class LightingTrigger : TriggerBase {
 		
 		while(blend < 1f) 
 		{
-			// Each frame replaces the whole lightmap array with one entry, so only slot 0
-			// survives.
-			LightmapData[] lightmapData = new LightmapData[1];
+			// Each frame replaces slot 0 in a copy of the lightmap array; the other slots are kept.
+			LightmapData[] lightmapData = (LightmapData[])LightmapSettings.lightmaps.Clone();
 			lightmapData[0] = new LightmapData();
 			
 			// At 60 fps with duration 5, this takes about 300 frames. With duration 0 the step is
@@ -84,11 +85,20 @@ public class LightingTrigger : TriggerBase {
 			Texture2D blendedFar = new Texture2D(m_lightmapFar.width, m_lightmapFar.height);
 			blendedFar.ReadPixels(new Rect(0,0,blendedFarRender.width, blendedFarRender.height), 0, 0);
 			blendedFar.Apply();
+			RenderTexture.active = null;
+			Destroy(blendedNearRender);
+			Destroy(blendedFarRender);
 			
 			lightmapData[0].lightmapNear = blendedNear;
 			lightmapData[0].lightmapFar = blendedFar;
 			
+			// The blended textures this replaces are freed; the originals are kept.
+			LightmapData replaced = LightmapSettings.lightmaps[0];
 			LightmapSettings.lightmaps = lightmapData;
+			if (replaced.lightmapNear != m_lightmapNearOriginal)
+				Destroy(replaced.lightmapNear);
+			if (replaced.lightmapFar != m_lightmapFarOriginal)
+				Destroy(replaced.lightmapFar);
 			
 			yield return null;
 		}

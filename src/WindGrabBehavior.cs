@@ -66,7 +66,7 @@ public class WindGrabBehavior : InteractiveBehavior {
         if (m_animCtrl is GirlAnimController)
         {
             GirlAnimController girlAnimController = m_animCtrl as GirlAnimController;
-            // Spins only while WindGrabSpun is false; it is set true here and in Begin.
+            // Spins only while WindGrabSpun is false; Begin clears it and it is set true here.
             if (!girlAnimController.WindGrabSpun)
             {
                 float windSpeed = girlAnimController.GetAnimFloat("WindSpeed");
@@ -98,7 +98,7 @@ public class WindGrabBehavior : InteractiveBehavior {
             girlAnimController.SetAnimFlag("WindGrab", true);
             girlAnimController.WindGrabObject = trigger.m_windGrabPoint;
             girlAnimController.InWindCoverPosition = true;
-            girlAnimController.WindGrabSpun = true;
+            girlAnimController.WindGrabSpun = false;
         }
 
         if (WindGrabOccurred != null)

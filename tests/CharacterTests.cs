@@ -114,9 +114,6 @@ public class CharacterTests : SceneTest
 		Assert.True(wg.Begin(trigger.gameObject, trigger));
 		Assert.True(anim.GetBool("WindGrab") && ctrl.InWindCoverPosition);
 		Assert.Same(trigger.m_windGrabPoint, ctrl.WindGrabObject);
-		anim.SetFloat("WindSpeed", -1f);
-		Host.Step(1 / 64f);
-		ctrl.WindGrabSpun = false;
 		anim.SetFloat("WindSpeed", -0.8f);
 		Host.Step(1 / 64f);
 		Assert.True(path.enabled);

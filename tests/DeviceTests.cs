@@ -310,8 +310,8 @@ public class DeviceTests : SceneTest
 		string list = FPLMemoryProfileUtils.ListLoadedTextures();
 		Assert.Equal(2, list.Split("NAME = 'hero' SIZE = '512X512' FORMAT = 'ARGB32' hasMipmaps = 'False' MEGABYTES = '1'").Length - 1);
 		Assert.DoesNotContain("Font Texture", list);
-		Assert.Contains("Total textures megabytes = '2'", list);
-		Assert.Equal(6f, FPLMemoryProfileUtils.GetAllTexturesMegabytes());
+		Assert.Contains("Total textures megabytes = '1'", list);
+		Assert.Equal(1f, FPLMemoryProfileUtils.GetAllTexturesMegabytes());
 		Assert.Contains("NAME = 'music' SECONDS = '2' SAMPLES = '88200'\n", FPLMemoryProfileUtils.ListLoadedAudio());
 	}
 }

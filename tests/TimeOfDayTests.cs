@@ -49,6 +49,10 @@ public class TimeOfDayTests : SceneTest
 		Assert.All(health, h => Assert.Equal(50f, h.m_health));
 		Assert.Equal(girl.transform.position, env.m_orbitRoot.transform.position);
 		Assert.False(env.IsDayTime);
+		env.SuspendTimeOfDayEffects = true;
+		Host.Step(1f);
+		Assert.Equal(50f, health[0].m_health);
+		env.SuspendTimeOfDayEffects = false;
 
 		env.m_timeOfDayAttrition = new AnimationCurve(new Keyframe(0, -2));
 		env.SetTimeOfDay(6);
@@ -185,7 +189,7 @@ public class TimeOfDayTests : SceneTest
 	[Fact]
 	public void LightingTriggerBlendsLightmapsWhenCharacterEnters()
 	{
-		var original = new LightmapData[] { new LightmapData { lightmapNear = new Texture2D(2, 2), lightmapFar = new Texture2D(2, 2) } };
+		var original = new LightmapData[] { new LightmapData { lightmapNear = new Texture2D(2, 2), lightmapFar = new Texture2D(2, 2) }, new LightmapData() };
 		LightmapSettings.lightmaps = original;
 		Time.fixedDeltaTime = 0.125f;
 		var trig = new GameObject("Trigger");
@@ -211,8 +215,11 @@ public class TimeOfDayTests : SceneTest
 		Assert.Equal(0.25f, lt.m_blendShaderNear.GetFloat("_Blend"));
 		Assert.Equal(4, LightmapSettings.lightmaps[0].lightmapNear.width);
 		Assert.Equal(8, LightmapSettings.lightmaps[0].lightmapFar.height);
+		int textures = Object.FindObjectsOfType(typeof(Texture)).Length;
 		Host.Run(3, 0.125f);
 		Assert.Equal(1f, lt.m_blendShaderFar.GetFloat("_Blend"));
+		Assert.Equal(textures, Object.FindObjectsOfType(typeof(Texture)).Length);
+		Assert.Same(original[1], LightmapSettings.lightmaps[1]);
 		var last = LightmapSettings.lightmaps;
 		Host.Step(0.125f);
 		Assert.Same(last, LightmapSettings.lightmaps);

@@ -94,6 +94,14 @@ public class WaterTests : SceneTest
 		Assert.Equal(0, d.Depth);
 		go(10);
 		Assert.Equal(new[] { "in", "out w1" }, log);
+		// a water volume destroyed while occupied, then another entered and left
+		go(0.25f);
+		UnityEngine.Object.Destroy(w1.gameObject);
+		Host.Step();
+		Water(1);
+		go(0.25f);
+		go(10);
+		Assert.Equal(new[] { "in", "out w1", "in", "in", "out w1" }, log);
 	}
 
 	[Fact]
@@ -110,7 +118,6 @@ public class WaterTests : SceneTest
 			Set(b.AddComponent<WaterBuoyancyController>(), "m_density", c[0]);
 			return b;
 		}).ToArray();
-		Time.fixedDeltaTime = 0.01f;
 		Host.RunFor(60);
 		// 8 voxels of half height 0.25, each 1000/(8*density) of the weight: a voxel's share is
 		// sqrt of 0 half a voxel above the surface up to 1 half a voxel below
@@ -187,8 +194,8 @@ public class WaterTests : SceneTest
 		Material r = s.renderer.material;
 		var bump = (RenderTexture)r.GetTexture("_BumpTex");
 		Assert.Equal(new[] { 8, 4 }, new[] { bump.width, bump.height });
-		Assert.Same(m.GetTexture("_MainTex"), bump);
-		Assert.NotSame(bump, m.GetTexture("_PrevTex"));
+		Assert.Same(m.GetTexture("_PrevTex"), bump);
+		Assert.NotSame(bump, m.GetTexture("_MainTex"));
 		r.SetFloat("_Height", 2);
 		Assert.Equal(2, s.VertexOffsetScale);
 		var bad = Surface(false, sim);

@@ -97,6 +97,7 @@ namespace MIVIRO
             if (surfaceEffectReceiver != null &&
                 surfaceEffectReceiver.GetSurfaceType(Vector2.zero) == SurfaceEffectTable.SurfaceType.Water)
             {
+                RemoveNullColliders();
                 m_waterColliders.Add(other);
                 // Raised only on the first water collider, so overlapping water volumes give one
                 // enter event and not one per volume.
@@ -113,6 +114,7 @@ namespace MIVIRO
             if (surfaceEffectReceiver != null &&
                 surfaceEffectReceiver.GetSurfaceType(Vector2.zero) == SurfaceEffectTable.SurfaceType.Water)
             {
+                RemoveNullColliders();
                 m_waterColliders.Remove(other);
                 // Raised only once the last water collider is left; the args carry the collider
                 // that was exited last.

@@ -414,8 +414,8 @@ namespace MIVIRO
 
         private void UpdateRenderer()
         {
-            // Uses mBuffer2, which holds the state from before the last step after the swap.
-            mWaterRenderMaterial.SetTexture(mRenderShaderParameterBumpTex, mBuffer2);
+            // Uses mBuffer1, which holds the latest state after the swap, as the cross-section does.
+            mWaterRenderMaterial.SetTexture(mRenderShaderParameterBumpTex, mBuffer1);
         }
 
         float[] mCpuCalc1, mCpuCalc2;

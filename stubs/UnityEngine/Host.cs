@@ -17,6 +17,7 @@ namespace UnityEngine
 			public IEnumerator body;
 			public Coroutine coroutine;
 			public int frame;
+			public string methodName;
 		}
 
 		internal static readonly List<Object> s_destroyQueue = new List<Object>();

@@ -182,7 +182,12 @@ namespace UnityEngine
 
 		public Coroutine StartCoroutine(IEnumerator routine)
 		{
-			var r = new Host.Routine { owner = this, body = routine, coroutine = new Coroutine() };
+			return StartCoroutine(routine, null);
+		}
+
+		Coroutine StartCoroutine(IEnumerator routine, string methodName)
+		{
+			var r = new Host.Routine { owner = this, body = routine, coroutine = new Coroutine(), methodName = methodName };
 			m_routines.Add(r);
 			Host.Advance(r);
 			return r.coroutine;
@@ -191,7 +196,13 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(string methodName)
 		{
 			var method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-			return StartCoroutine((IEnumerator)method.Invoke(this, null));
+			return StartCoroutine((IEnumerator)method.Invoke(this, null), methodName);
+		}
+
+		// Stops the routines that StartCoroutine(string) started with this name.
+		public void StopCoroutine(string methodName)
+		{
+			m_routines.RemoveAll(r => r.methodName == methodName);
 		}
 
 		public void StopAllCoroutines()
