@@ -55,6 +55,7 @@ public class LightingTrigger : TriggerBase {
 		{
 			// Each frame replaces slot 0 in a copy of the lightmap array; the other slots are kept.
 			LightmapData[] lightmapData = (LightmapData[])LightmapSettings.lightmaps.Clone();
+			LightmapData replaced = lightmapData[0];
 			lightmapData[0] = new LightmapData();
 			
 			// At 60 fps with duration 5, this takes about 300 frames. With duration 0 the step is
@@ -93,7 +94,6 @@ public class LightingTrigger : TriggerBase {
 			lightmapData[0].lightmapFar = blendedFar;
 			
 			// The blended textures this replaces are freed; the originals are kept.
-			LightmapData replaced = LightmapSettings.lightmaps[0];
 			LightmapSettings.lightmaps = lightmapData;
 			if (replaced.lightmapNear != m_lightmapNearOriginal)
 				Destroy(replaced.lightmapNear);
