@@ -5,7 +5,7 @@ using UnityEngine;
 /// </summary>
 public class FPLFoxInspector : MonoBehaviour {
 
-	private Animator _foxAnimatior;
+	private Animator _foxAnimator;
 	private PathController _pathController;
 	private CharacterVelocity _characterVelocity;
 	private ActorControllerRootMotion _rootMotion;
@@ -17,7 +17,7 @@ public class FPLFoxInspector : MonoBehaviour {
 	/// </summary>
 	void Start()
 	{
-		_foxAnimatior = this.GetComponent<Animator> (); 
+		_foxAnimator = this.GetComponent<Animator> (); 
 		_pathController = this.GetComponent<PathController> (); 
 		_characterVelocity = this.GetComponent<CharacterVelocity> (); 
 		_rootMotion = this.GetComponent<ActorControllerRootMotion> ();
@@ -28,8 +28,8 @@ public class FPLFoxInspector : MonoBehaviour {
 	{
 		// Logs on every frame, which is costly, so keep it out of release scenes.
 		Debug.Log("name = " + this.name +
-		          " anim enabled = " + _foxAnimatior.enabled +
-		          " anim speed = " + _foxAnimatior.speed +
+		          " anim enabled = " + _foxAnimator.enabled +
+		          " anim speed = " + _foxAnimator.speed +
 		          "\n Path contro enabled = " + _pathController.enabled +
 		          " Orienting = " + _pathController.Orienting +
 		          " PathPercentage = " + _pathController.PathPercentage +

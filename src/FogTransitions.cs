@@ -63,7 +63,7 @@ public class FogTransitions : MultistepKeyframeCurve<Color>, IMultistepKeyframeG
         base.Update();
     }
 
-    #region IMultistepKeyframeGameObject implemenatation
+    #region IMultistepKeyframeGameObject implementation
 
     public override void Blend(float amount)
     {

@@ -11,7 +11,7 @@ public class GameObjectTransitionObject : MultistepKeyframeCurve<GameObject>, IM
     GameObject m_current;
     GameObject m_next;
 
-    float m_prevAmout = 0;
+    float m_prevAmount = 0;
 
     public override void Start()
     {
@@ -37,7 +37,7 @@ public class GameObjectTransitionObject : MultistepKeyframeCurve<GameObject>, IM
         // Alphas always add up to 1, fading m_current out while m_next fades in.
         SetAlpha(m_current, 1 - amount);
         SetAlpha(m_next, amount);
-        m_prevAmout = amount;
+        m_prevAmount = amount;
     }
 
     public void SetAlpha(GameObject obj, float f)

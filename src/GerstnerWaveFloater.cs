@@ -57,10 +57,10 @@ public class GerstnerWaveFloater : MonoBehaviour
 		// object stays anchored instead of drifting.
 		m_initPosition = transform.position;
 
-		Initilize();
+		Initialize();
 	}
 	
-	void Initilize()
+	void Initialize()
 	{
 		if (m_water4Object == null)
 		{
@@ -90,7 +90,7 @@ public class GerstnerWaveFloater : MonoBehaviour
 
 		if (m_runtimeUpdate)
 		{
-			Initilize();
+			Initialize();
 		}
 
 		Vector3 pos = transform.position;

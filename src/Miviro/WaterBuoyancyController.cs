@@ -58,7 +58,7 @@ namespace MIVIRO
         /// Drag is velocity times this factor times mass, split evenly across the voxels like the
         /// buoyant force, so damping scales with mass.
         /// </summary>
-        private const float DAMPFER = 12.8f;
+        private const float DAMPER = 12.8f;
         private const float WATER_DENSITY = 1000f;
 
         private float voxelHalfHeight;
@@ -165,7 +165,7 @@ namespace MIVIRO
 
                         // Drag applies to every submerged voxel regardless of depth, opposing that
                         // point's velocity.
-                        Vector3 dragForce = - velocity * DAMPFER * m_observedRigidbody.mass / voxels.Count;
+                        Vector3 dragForce = - velocity * DAMPER * m_observedRigidbody.mass / voxels.Count;
 
                         // Calculate force
                         Vector3 newLocalArchimedesForce = dragForce + 
