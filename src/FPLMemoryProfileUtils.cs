@@ -140,16 +140,16 @@ public class FPLMemoryProfileUtils
 		debugString += "\n\nListing Resource Audios: \n";
 		for( int i = 0; i < audios.Length; i++ )
 		{
-			AudioClip texture = audios[ i ] as AudioClip;
+			AudioClip audio = audios[ i ] as AudioClip;
 			// The extra quote closes the SAMPLES field left open by GetAudioInfo.
-			debugString += GetAudioInfo( texture ) + "'\n";
+			debugString += GetAudioInfo( audio ) + "'\n";
 		}
 		debugString += "\n\nListing GameObject Audios: \n";
 		UnityEngine.Object[] audios2 = UnityEngine.Object.FindObjectsOfType( typeof( AudioClip ) );
 		for( int i = 0; i < audios2.Length; i++ )
 		{
-			AudioClip texture = audios2[ i ] as AudioClip;
-			debugString += GetAudioInfo( texture ) + "'\n";
+			AudioClip audio = audios2[ i ] as AudioClip;
+			debugString += GetAudioInfo( audio ) + "'\n";
 		}
 		debugString += "\n\n";
 		Debug.LogWarning( debugString );

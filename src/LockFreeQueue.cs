@@ -21,9 +21,9 @@ public class LockFreeQueue<T>
 		SingleLinkNode<T> tailNext = null;
 		SingleLinkNode<T> newNode = new SingleLinkNode<T>();
 		newNode.Item = item;
-		bool NotdoneCAS = false;
+		bool doneCAS = false;
 
-		while (!NotdoneCAS)
+		while (!doneCAS)
 		{
 			insertNode = tail;
 			tailNext = insertNode.Next;
@@ -36,7 +36,7 @@ public class LockFreeQueue<T>
 				if (tailNext == null)
 				{
 					//try set the next node to be our new node. 
-					NotdoneCAS = SyncMethods.CAS(ref tail.Next, null, newNode);
+					doneCAS = SyncMethods.CAS(ref tail.Next, null, newNode);
 				}
 				else
 				{
@@ -53,10 +53,10 @@ public class LockFreeQueue<T>
 	{
 		item = default(T);
 		SingleLinkNode<T> dequeueNode = null;
-		bool notDoneCAS = false;
+		bool doneCAS = false;
 
 		//claim ownership of head
-		while (!notDoneCAS)
+		while (!doneCAS)
 		{
 			dequeueNode = head;
 			SingleLinkNode<T> tailNode = tail;
@@ -78,7 +78,7 @@ public class LockFreeQueue<T>
 					// The item is read before the CAS so that it is taken from the node that
 					// becomes the new head.
 					item = firstNode.Item;
-					notDoneCAS = SyncMethods.CAS(ref head, dequeueNode, firstNode);
+					doneCAS = SyncMethods.CAS(ref head, dequeueNode, firstNode);
 				}
 			}
 		}
@@ -91,9 +91,9 @@ public class LockFreeQueue<T>
 	/// </summary>
 	public T Dequeue()
 	{
-		T tempT;
-		Dequeue(out tempT);
-		return tempT;
+		T item;
+		Dequeue(out item);
+		return item;
 	}
 
 	public static class SyncMethods

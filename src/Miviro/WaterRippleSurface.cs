@@ -423,7 +423,7 @@ namespace MIVIRO
         private void CpuUpdateSimulation()
         {
             // Apply perturbances.
-            float HigptH = 0.375f;
+            float perturbanceHeight = 0.375f;
 
             for (int i = 0; i < mPerturbances.Count; ++i)
             {
@@ -433,13 +433,13 @@ namespace MIVIRO
                 int n_max = (int)(Mathf.Clamp01(mPerturbances[i].UV.x + mPerturbances[i].Radius) * (mBufferWidth - 1));
                 for (int j = n_min; j <= n_max; j++)
                 {
-                    mCpuCalc1[j] += mPerturbances[i].Strength * HigptH;
+                    mCpuCalc1[j] += mPerturbances[i].Strength * perturbanceHeight;
                 }
             }
             mPerturbances.Clear();
 
             // Sums three neighbours and divides by 1.5, that is twice their mean.
-            float quarterDivider = 1 / 1.5f;
+            float neighbourSumScale = 1 / 1.5f;
             float inverseDamping = 1 - mDamping;
 
             for (int j = 0; j < mBufferWidth; j++)
@@ -449,7 +449,7 @@ namespace MIVIRO
                 float leftCur = j > 0 ? mCpuCalc1[j - 1] : cur;
                 float rightCur = j < (mBufferWidth - 1) ? mCpuCalc1[j + 1] : cur;
 
-                float allCurAve = (leftCur + cur + rightCur) * quarterDivider;
+                float allCurAve = (leftCur + cur + rightCur) * neighbourSumScale;
                 float prev = -mCpuCalc2[j];
 
                 float diffAlt = (allCurAve + prev) * inverseDamping;
