@@ -201,17 +201,17 @@ public sealed class FPLTextureUtils {
         
         // This reduces to 1/targetWidth, so u runs from 0 toward 1 across the target. For a width
         // of 4, u is 0, 0.25, 0.5 and 0.75.
-        float scaleU = (1f / source.width) * ( (float)source.width / (float)targetWidth );
-        float scaleV = (1f / source.height) * ((float)source.height / (float)targetHeight );
+        float scaleU = (1f / source.width) * ( (float)source.width / targetWidth );
+        float scaleV = (1f / source.height) * ((float)source.height / targetHeight );
         for (int i = 0; i < pixels.Length; i++ ) 
         {
             //This will scale our index to our image size, Modding
             //will prevent it going over.
-            float u = scaleU * (float)(i % targetWidth);
+            float u = scaleU * (i % targetWidth);
             
             //We need to divide this instead of Modding to prevent and lines
             //Which would happen if we did index / width % height
-            float v = scaleV * Mathf.Floor((float)(i/ targetWidth));
+            float v = scaleV * Mathf.Floor(i/ targetWidth);
              
             // Uses bilinear sampling, so the source must be readable.
             pixels[i] = source.GetPixelBilinear(u, v);

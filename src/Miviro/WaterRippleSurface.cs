@@ -133,7 +133,7 @@ namespace MIVIRO
                 // the alpha channel.
                 RenderTexture.active = mBuffer1;
                 mCrossSectionReadingTexture.ReadPixels(
-                    new Rect(0, 0, (float)mBufferWidth, 1),
+                    new Rect(0, 0, mBufferWidth, 1),
                     0,
                     0,
                     false);
@@ -143,7 +143,7 @@ namespace MIVIRO
 
                 // Resamples the buffer to the result length; 128 samples into 64 entries gives
                 // stride 2, reading indices 0, 2, 4 and so on.
-                float stride = (float)mBufferWidth / (float)result.Length;
+                float stride = (float)mBufferWidth / result.Length;
 
                 for (int i = 0; i < result.Length; ++i)
                 {
@@ -152,7 +152,7 @@ namespace MIVIRO
             }
             else
             {
-                float stride = (float)mBufferWidth / (float)result.Length;
+                float stride = (float)mBufferWidth / result.Length;
 
                 for (int i = 0; i < result.Length; ++i)
                 {
