@@ -86,9 +86,7 @@ public class FPLMemoryProfileUtils
 	
 	private static string GetTextureInfo( Texture texture )
 	{
-		string debugType = "Unknown";
-		// Only the name check has an effect here, because debugType is never empty.
-		if (!UNITY_TEXTURES_NAMES.Contains(texture.name) && !string.IsNullOrEmpty(debugType))
+		if (!UNITY_TEXTURES_NAMES.Contains(texture.name))
 		{
 			float megabytes = FPLTextureUtils.GetTextureMegabytes( texture );
 			Texture2D t2D = texture as Texture2D;
@@ -114,11 +112,9 @@ public class FPLMemoryProfileUtils
 		for( int i = 0; i < textures.Length; i++ )
 		{
 			Texture texture = textures[ i ] as Texture;
-			string debugType = "Unknown";
-			if (!UNITY_TEXTURES_NAMES.Contains(texture.name) && !string.IsNullOrEmpty(debugType))
+			if (!UNITY_TEXTURES_NAMES.Contains(texture.name))
 			{
-				float megabytesTexture = FPLTextureUtils.GetTextureMegabytes( texture );
-				megabytes += megabytesTexture;
+				megabytes += FPLTextureUtils.GetTextureMegabytes( texture );
 			}
 		}
 		UnityEngine.Object[] textures2 = UnityEngine.Object.FindObjectsOfType( typeof( Texture ) );
@@ -126,8 +122,7 @@ public class FPLMemoryProfileUtils
 		{
 			if( Array.IndexOf( textures, textures2[ i ] ) >= 0 )
 				continue;
-			float megabytesTexture = FPLTextureUtils.GetTextureMegabytes( textures2[ i ] as Texture );
-			megabytes += megabytesTexture;
+			megabytes += FPLTextureUtils.GetTextureMegabytes( textures2[ i ] as Texture );
 		}
 		
 		return megabytes;

@@ -45,7 +45,7 @@ public class GerstnerWaveFloater : MonoBehaviour
 		
 		Vector3 offs = GerstnerOffset4(xzVtx, gSteepness, amp, freq, speed, dirAB, dirCD);
 
-		Vector3 vtxInWorld = new Vector3(offs.x, offs.y, offs.z) + pos;
+		Vector3 vtxInWorld = offs + pos;
 
 		return vtxInWorld;
 	}
@@ -99,7 +99,7 @@ public class GerstnerWaveFloater : MonoBehaviour
 		m_waveOffset = GerstnerOffset4(xzVtx, m_steepness, m_amp, m_freq, m_speed, m_dirAB, m_dirCD);
 		Vector3 nrml = GerstnerNormal4(xzVtx, m_amp, m_freq, m_speed, m_dirAB, m_dirCD, m_intensity);
 		
-		Vector3 position = m_initPosition + new Vector3(m_waveOffset.x, m_waveOffset.y, m_waveOffset.z) + m_offset;
+		Vector3 position = m_initPosition + m_waveOffset + m_offset;
 
 		// Time-scaled smoothing: with factor 2 at 60 fps each frame closes about 3% of the gap,
 		// which softens the wave motion.

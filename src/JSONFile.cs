@@ -66,8 +66,7 @@ public class JSONFile
 					case JSONObject.Type.OBJECT:
 						for (int i = 0; i < j.list.Count; ++i)
 						{
-							var e = j.list[i];
-							fn(e);
+							fn(j.list[i]);
 						}
 						break;
 				}

@@ -26,9 +26,8 @@ public class LedgeTriggerRenderer : MonoBehaviour
 		m_cube.transform.parent = transform;
 		// Needs a BoxCollider on this object. The cube copies its size and centre in local space.
 		var col = gameObject.GetComponent<BoxCollider>();
-		m_cube.transform.localScale = new Vector3(col.size.x, col.size.y, col.size.z);
-		var offset = new Vector3(col.center.x, col.center.y, col.center.z);
-		m_cube.transform.localPosition = offset;
+		m_cube.transform.localScale = col.size;
+		m_cube.transform.localPosition = col.center;
 	}
 
 	private void OnDestroy()

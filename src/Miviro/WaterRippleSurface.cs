@@ -72,7 +72,6 @@ namespace MIVIRO
             float strength)
         {
             Bounds colliderBounds = mCollider.bounds;
-            Bounds perturbBounds = bounds;
 
             // A zero-width collider would divide by zero in the UV and radius below.
             if (colliderBounds.size.x <= 0.0f)
@@ -83,11 +82,11 @@ namespace MIVIRO
             // The bounds centre is clamped into the collider and mapped to 0..1 on X and Z; for
             // example x = 3 on a collider spanning 0..10 gives u = 0.3.
             Vector2 uv = new Vector2(
-                (Mathf.Clamp(perturbBounds.center.x, colliderBounds.min.x, colliderBounds.max.x) - colliderBounds.min.x) / (colliderBounds.max.x - colliderBounds.min.x),
-                (Mathf.Clamp(perturbBounds.center.z, colliderBounds.min.z, colliderBounds.max.z) - colliderBounds.min.z) / (colliderBounds.max.z - colliderBounds.min.z));
+                (Mathf.Clamp(bounds.center.x, colliderBounds.min.x, colliderBounds.max.x) - colliderBounds.min.x) / (colliderBounds.max.x - colliderBounds.min.x),
+                (Mathf.Clamp(bounds.center.z, colliderBounds.min.z, colliderBounds.max.z) - colliderBounds.min.z) / (colliderBounds.max.z - colliderBounds.min.z));
             // Radius is half the perturbing width as a fraction of the collider width; a width of
             // 2 on 10 gives 0.1.
-            float radius = perturbBounds.size.x / colliderBounds.size.x * 0.5f;
+            float radius = bounds.size.x / colliderBounds.size.x * 0.5f;
 
             Perturb(uv, radius, strength);
         }
