@@ -26,11 +26,11 @@ public class HUDFPS : MonoBehaviour, IMonoBehaviourProxy
 	private Rect m_fpsLoRect = new Rect(10, 35, 200, 25);
 	private Rect m_fpsHiRect = new Rect(10, 60, 200, 25);
 	private Rect m_frameRect = new Rect(10, 85, 200, 25);
-	private float m_accum = 0.0F; // FPS accumulated over the interval
-	private int m_frames = 0; // Frames drawn over the interval
 	/// <summary>
 	/// Averaging per-frame rates: frames of 0.1 s and 0.2 s give (10 + 5) / 2 = 7.5 FPS.
 	/// </summary>
+	private float m_accum = 0.0F; // FPS accumulated over the interval
+	private int m_frames = 0; // Frames drawn over the interval
 	private float m_timeleft; // Left time for current interval
 
 	private float mPreviousUpdateTime;

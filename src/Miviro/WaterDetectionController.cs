@@ -9,11 +9,11 @@ namespace MIVIRO
     [RequireComponent(typeof(Transform))]
     public class WaterDetectionController : MonoBehaviour
     {
+        private Transform m_transform;
         /// <summary>
         /// Only colliders whose SurfaceEffectReceiver reports Water at the origin are tracked;
         /// entries may become null once their objects are destroyed.
         /// </summary>
-        private Transform m_transform;
         private List<Collider> m_waterColliders;
 
         public delegate void WaterEventHandler(

@@ -4,7 +4,7 @@ using UnityEngine;
 namespace MIVIRO
 {
     /// <summary>
-    /// Perturbs nearby <see cref="WaterRippleSurface"/>s if the vehicle enters of remains in a <see cref="WaterDetectionController"/>.
+    /// Perturbs nearby <see cref="WaterRippleSurface"/>s if the vehicle enters or remains in a <see cref="WaterDetectionController"/>.
     /// </summary>
     [RequireComponent(typeof(WaterDetectionController))]
     [RequireComponent(typeof(Collider))]
