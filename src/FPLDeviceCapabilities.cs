@@ -29,14 +29,14 @@ public class FPLDeviceCapabilities {
 	
 
 	/// <summary>
-	/// On the exact model string "NVIDIA SHIELD Console" this returns -1, which Unity reads as
-	/// never sleep; every other device gets 120 seconds.
+	/// On the exact model string "NVIDIA SHIELD Console" this returns SleepTimeout.NeverSleep;
+	/// every other device gets 120 seconds.
 	/// </summary>
 	public static int GetDefaultSleepTimeoutSeconds(){
 		string deviceModelString = SystemInfo.deviceModel.ToString();
 		if( deviceModelString == "NVIDIA SHIELD Console" )
 		{
-			return -1;
+			return SleepTimeout.NeverSleep;
 		}
 		return 120;
 	}

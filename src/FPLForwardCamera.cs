@@ -9,7 +9,7 @@ public class FPLForwardCamera : MonoBehaviour {
 	void Start()
 	{
 		// This value is overwritten below, so the sleep setting that lasts comes from the
-		// coroutine or the -1.
+		// coroutine or NeverSleep.
 		Screen.sleepTimeout = FPLDeviceCapabilities.GetDefaultSleepTimeoutSeconds();
 
 		// Only this exact model string turns off all autorotation.
@@ -22,7 +22,7 @@ public class FPLForwardCamera : MonoBehaviour {
 
 		// Never sleep by default; the coroutine then cycles the setting except on the Console
 		// model and in the Credits level.
-		Screen.sleepTimeout = -1;
+		Screen.sleepTimeout = SleepTimeout.NeverSleep;
 		if( SystemInfo.deviceModel != "NVIDIA SHIELD Console" )
 		{
 			if( !Application.loadedLevelName.Equals("Credits") )
