@@ -33,8 +33,7 @@ public class FPLDeviceCapabilities {
 	/// every other device gets 120 seconds.
 	/// </summary>
 	public static int GetDefaultSleepTimeoutSeconds(){
-		string deviceModelString = SystemInfo.deviceModel.ToString();
-		if( deviceModelString == "NVIDIA SHIELD Console" )
+		if( SystemInfo.deviceModel == "NVIDIA SHIELD Console" )
 		{
 			return SleepTimeout.NeverSleep;
 		}

@@ -13,7 +13,7 @@ public class FPLForwardCamera : MonoBehaviour {
 		Screen.sleepTimeout = FPLDeviceCapabilities.GetDefaultSleepTimeoutSeconds();
 
 		// Only this exact model string turns off all autorotation.
-		if( SystemInfo.deviceModel.ToString().Equals( "NVIDIA Shield" )){
+		if( SystemInfo.deviceModel.Equals( "NVIDIA Shield" )){
 			Screen.autorotateToPortrait = false;
 			Screen.autorotateToPortraitUpsideDown = false;
 			Screen.autorotateToLandscapeLeft = false;

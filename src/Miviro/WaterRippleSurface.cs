@@ -474,12 +474,12 @@ namespace MIVIRO
             {
                 // The row scale fades linearly from full at row 0 to 1/mBufferHeight at the last
                 // row.
-                float heightScale2 = heightScale * Mathf.Lerp(0, 1, (1 - (float)j / (mBufferHeight)));
+                float rowHeightScale = heightScale * Mathf.Lerp(0, 1, (1 - (float)j / (mBufferHeight)));
                 for (int i = 0; i < mBufferWidth; ++i)
                 {
                     // Expects a mesh of mBufferHeight rows of mBufferWidth vertices stored row by
                     // row.
-                    m_dstMeshVertices[j * mBufferWidth + i].y = m_srcMeshVertices[j * mBufferWidth + i].y + m_heightOffsets[i] * heightScale2;
+                    m_dstMeshVertices[j * mBufferWidth + i].y = m_srcMeshVertices[j * mBufferWidth + i].y + m_heightOffsets[i] * rowHeightScale;
                 }
             }
             m_mesh.vertices = m_dstMeshVertices;
